@@ -19,7 +19,7 @@ namespace Win11CompatibilityTester.Tests
         private readonly List<string> createdKeys = new List<string>();
         private readonly string systemDrive = Environment.GetEnvironmentVariable("SystemDrive");
 
-        public void logLine(string sLine)
+        void Win11Tester.ITesterInterface.logLine(string sLine)
         {
             lines.Add(sLine);
         }
