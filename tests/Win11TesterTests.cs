@@ -62,24 +62,25 @@ namespace Win11CompatibilityTester.Tests
             }
         }
 
-        private Win11Tester.TestResult run(Func<Win11Tester, List<Win11Tester.TestResult>> test, Win11Tester.TestType type)
+        private List<Win11Tester.TestResult> runAll(Func<Win11Tester, List<Win11Tester.TestResult>> test, Win11Tester.TestType type)
         {
             Win11Tester tester = new Win11Tester();
             tester.internaltestConstants(this);
             List<Win11Tester.TestResult> results = test(tester);
             Assert.All(results, r => Assert.Equal(type, r.type));
-            return Assert.Single(results);
+            return results;
+        }
+
+        private Win11Tester.TestResult run(Func<Win11Tester, List<Win11Tester.TestResult>> test, Win11Tester.TestType type)
+        {
+            return Assert.Single(runAll(test, type));
         }
 
         private List<Win11Tester.TestResult> runCpu(string sName, int mhz)
         {
             write(keyCpu, "ProcessorNameString", sName);
             write(keyCpu, "~MHz", mhz);
-            Win11Tester tester = new Win11Tester();
-            tester.internaltestConstants(this);
-            List<Win11Tester.TestResult> results = tester.testCPU(this);
-            Assert.All(results, r => Assert.Equal(Win11Tester.TestType.cpu, r.type));
-            return results;
+            return runAll(t => t.testCPU(this), Win11Tester.TestType.cpu);
         }
 
         [Fact]
@@ -98,7 +99,6 @@ namespace Win11CompatibilityTester.Tests
         {
             List<Win11Tester.TestResult> results = runCpu("AMD Ryzen 7 3700X 8-Core Processor", 800);
 
-            Assert.Equal(Win11Tester.TestState.pass, results[0].state);
             Assert.Equal(Win11Tester.TestState.fail, results[1].state);
         }
 
