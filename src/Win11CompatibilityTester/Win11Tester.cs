@@ -210,8 +210,8 @@ namespace Win11CompatibilityTester
             {
                 foreach (string sAdapter in displayClass == null ? new string[0] : displayClass.GetSubKeyNames())
                 {
-                    int version;
-                    if (!int.TryParse(sAdapter, out version))
+                    int number;
+                    if (!int.TryParse(sAdapter, out number))
                     {
                         continue;
                     }
@@ -220,6 +220,7 @@ namespace Win11CompatibilityTester
                         string sDesc = adapter.GetValue("DriverDesc") as string;
                         string sVersion = adapter.GetValue("DriverVersion") as string ?? "";
                         log.logLine("Graphics card: " + sDesc + ", driver " + sVersion);
+                        int version;
                         bool wddm2 = int.TryParse(sVersion.Split('.')[0], out version) && version >= minWddmDriverVersion;
                         if (sInfo == null || (wddm2 && !pass))
                         {
