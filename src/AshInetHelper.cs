@@ -63,6 +63,8 @@ namespace win11compat {
 
 			ProcessStartInfo psi = new ProcessStartInfo();
 			psi.FileName = uri_help_topic.ToString();
+			uri_help.Dispose();
+			uri_help_topic.Dispose();
 			// The URI is handed to the shell, which opens it with its default handler.
 			Process.Start(psi);
 		}

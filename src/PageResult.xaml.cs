@@ -60,8 +60,13 @@ namespace win11compat
             mainWindow.logLine("Starting Tests ...");
 
             // Runs the tests off the UI thread so the window stays responsive. StartTest must
-            // therefore touch controls only through the Dispatcher.
-            Task.Factory.StartNew(() => StartTest());
+            // therefore touch controls only through the Dispatcher. A check that throws ends the
+            // run: the button is enabled again and the exception goes to the app's crash handler.
+            Task.Factory.StartNew(() => StartTest()).ContinueWith(t => this.Dispatcher.BeginInvoke((Action)(() =>
+            {
+                this.button_start.IsEnabled = true;
+                throw t.Exception;
+            })), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
@@ -73,8 +78,8 @@ namespace win11compat
 
             this.Dispatcher.Invoke((Action)(() =>
             {
-                // The button stays disabled for the whole run and is re-enabled only at the end,
-                // so a second run cannot start while one is in progress.
+                // The button stays disabled for the whole run and is re-enabled only at the end
+                // or when a check throws, so a second run cannot start while one is in progress.
                 this.button_start.IsEnabled = false;
                 this.more_info.Visibility = Visibility.Hidden;
 

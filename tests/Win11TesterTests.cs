@@ -107,6 +107,7 @@ namespace Win11CompatibilityTester.Tests
         [InlineData("12th Gen Intel(R) Core(TM) i7-1260P", true)]
         [InlineData("Intel(R) Core(TM) Ultra 7 155H", true)]
         [InlineData("AMD Ryzen 7 3700X 8-Core Processor", true)]
+        [InlineData("Intel(R) Processor N100", true)]
         [InlineData("Intel(R) Core(TM) i7-7700K CPU @ 4.20GHz", false)]
         [InlineData("AMD Ryzen 7 1700X Eight-Core Processor", false)]
         public void CpuNameIsTestedAgainstTheCurrentLists(string sName, bool supported)
@@ -114,6 +115,12 @@ namespace Win11CompatibilityTester.Tests
             Win11Tester.TestResult name = runCpu(sName, 3000)[0];
 
             Assert.Equal(supported ? Win11Tester.TestState.pass : Win11Tester.TestState.fail, name.state);
+        }
+
+        [Fact]
+        public void EarlierIntelListSpellsTheProcessorFamilyWithASpace()
+        {
+            Assert.Contains("Processor N100", TesterResources.intelNameslistWin11_22H2_23H2_2023_11_30);
         }
 
         [Fact]

@@ -116,7 +116,8 @@ namespace Win11CompatibilityTester
         /// Tests the name against the current lists with List.Contains, after bringing it into
         /// their spelling: the vendor, trade marks, generation, core count, the words CPU and
         /// Processor and the clock go, and the tier and model number of the newest Core names are
-        /// joined by a hyphen, so "Intel(R) Core(TM) Ultra 7 155H" gives "Core Ultra 7-155H".
+        /// joined by a hyphen, so "Intel(R) Core(TM) Ultra 7 155H" gives "Core Ultra 7-155H". A
+        /// model of Intel's generic family is listed after the word Processor, as "Processor N100".
         /// </summary>
         private static bool isSupportedCpu(string sReported)
         {
@@ -125,6 +126,7 @@ namespace Win11CompatibilityTester
             s = Regex.Replace(s, @"\s+", " ").Trim();
             s = Regex.Replace(s, @"^(Core (Ultra )?\d) (\d)", "$1-$3");
             return TesterResources.intelNameslistWin11_24H2_2025_02_28.Contains(s)
+                || TesterResources.intelNameslistWin11_24H2_2025_02_28.Contains("Processor " + s)
                 || TesterResources.amdNameslist_24H2_2025_02_13.Contains(s)
                 || TesterResources.qualcommNameslist_24H2_2025_02_13.Contains(s);
         }
