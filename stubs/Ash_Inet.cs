@@ -1,7 +1,7 @@
 // Stand-in for the maker's Ash_Inet library, its online services (update and message checks,
-// licence, problem reports, web links). No server is asked: the settings are kept, links to the
-// maker's web site are built from their arguments, a problem report is copied into a folder
-// beside the log, and the licence side always refuses.
+// licence, problem reports, web links). No server is asked: only the settings that links need are
+// kept, links to the maker's web site are built from their arguments, a problem report is copied
+// into a folder beside the log, and the licence side always refuses.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -14,9 +14,7 @@ namespace Ash_Inet {
 	public static class AshInetManager {
 		private const string sWebSite = "https://www.pelmerel.com/";
 
-		internal static string ProductName, ProductVersion, ProductLang, ProductID, BaseFolder;
-		internal static readonly Dictionary<string, KeyValuePair<RegistryHive, string>> RegistryKeys = new Dictionary<string, KeyValuePair<RegistryHive, string>>();
-		internal static string[] RegistrationValues;
+		private static string ProductVersion, ProductLang, ProductID;
 
 		/// <summary>
 		/// There is no connection to prepare.
@@ -25,7 +23,6 @@ namespace Ash_Inet {
 		}
 
 		public static void SetProductName(string sName) {
-			ProductName = sName;
 		}
 
 		public static void SetProductVersion(string sVersion) {
@@ -41,27 +38,21 @@ namespace Ash_Inet {
 		}
 
 		public static void SetBaseFolder(string sFolder) {
-			BaseFolder = sFolder;
 		}
 
 		public static void SetRegistryKey(RegistryHive hive, string sKey) {
-			RegistryKeys["machine"] = new KeyValuePair<RegistryHive, string>(hive, sKey);
 		}
 
 		public static void SetUserRegistryKey(RegistryHive hive, string sKey) {
-			RegistryKeys["user"] = new KeyValuePair<RegistryHive, string>(hive, sKey);
 		}
 
 		public static void SetRegisterRegistryKey(RegistryHive hive, string sKey) {
-			RegistryKeys["register"] = new KeyValuePair<RegistryHive, string>(hive, sKey);
 		}
 
 		public static void SetSystemRegistryKey(RegistryHive hive, string sKey) {
-			RegistryKeys["system"] = new KeyValuePair<RegistryHive, string>(hive, sKey);
 		}
 
 		public static void InitRegistrationManager(string sSecret, string sKeyVersion, string sKeyID, string sVal1, string sVal2, string sVal3) {
-			RegistrationValues = new string[] { sSecret, sKeyVersion, sKeyID, sVal1, sVal2, sVal3 };
 		}
 
 		/// <summary>
@@ -118,11 +109,9 @@ namespace Ash_Inet {
 		}
 
 		private static readonly ILog log = LogfileManager.Instance.GetCurrentClassLogger();
-		internal static readonly Dictionary<int, int> Options = new Dictionary<int, int>();
 		private static readonly List<string> reportFiles = new List<string>();
 
 		public static void ainet_SetOption(int option, int value) {
-			Options[option] = value;
 		}
 
 		/// <summary>
