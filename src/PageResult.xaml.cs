@@ -41,7 +41,7 @@ namespace win11compat
         {
             var baseDate = Win11Tester.getDatabaseTimeStamp();
             var wver = Win11Tester.getMajorWindowsVersion();
-            var imeldaString = Lang._("win11compat.IsAlreadyWin11", "Congratulations! You have already installed Windows 11."); ;
+            var sAlreadyWin11 = Lang._("win11compat.IsAlreadyWin11", "Congratulations! You have already installed Windows 11.");
             this.mainWindow = main;
             // Replaces whatever the window showed before. The page keeps the window for logging
             // and for centering its dialogs.
