@@ -62,10 +62,10 @@ namespace win11compat {
 
 		private void initLangs() {
 			log.Info("initLangs()");
-			Ash_Lang2.AshLangManager.AddEx(Peru.Pathes.NativePathToUri((base.LanguagePath)).ToString(), "peru");
-			Ash_Lang2.AshLangManager.AddEx(Peru.Pathes.NativePathToUri((base.LanguagePath)).ToString(), "ashinet3");
-			Ash_Lang2.AshLangManager.AddEx(Peru.Pathes.NativePathToUri((base.LanguagePath)).ToString(), "CommonCS");
-			Ash_Lang2.AshLangManager.AddEx(Peru.Pathes.NativePathToUri((base.LanguagePath)).ToString(), "Win11CompatCS");
+			Ash_Lang2.AshLangManager.AddEx(Peru.Pathes.NativePathToUri(base.LanguagePath).ToString(), "peru");
+			Ash_Lang2.AshLangManager.AddEx(Peru.Pathes.NativePathToUri(base.LanguagePath).ToString(), "ashinet3");
+			Ash_Lang2.AshLangManager.AddEx(Peru.Pathes.NativePathToUri(base.LanguagePath).ToString(), "CommonCS");
+			Ash_Lang2.AshLangManager.AddEx(Peru.Pathes.NativePathToUri(base.LanguagePath).ToString(), "Win11CompatCS");
 		}
 
 		private void setCurrentLanguage() {
